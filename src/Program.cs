@@ -53,12 +53,17 @@ namespace InstallerActions
                 Directory.Delete(LocalCompanyFolder, true);
             }
 
-            // Delete company folder located in C:\
-            if (Directory.Exists(CompaniesFolder))
+            // Delete temporary and logs folders located in C:\ZalriVik\Punto de Venta
+            if (Directory.Exists(TemporaryFolder))
             {
-                // Deletes the whole C:\ZalriVik tree, including the BD folder with the working
-                // database and the Backups folder, so user data does not survive uninstall.
-                Directory.Delete(CompaniesFolder, true);
+                // The BD folder with the working database and the Backups folder are kept, so user
+                // data survives uninstall and the upgrade that removes the previous version.
+                Directory.Delete(TemporaryFolder, true);
+            }
+
+            if (Directory.Exists(LogsFolder))
+            {
+                Directory.Delete(LogsFolder, true);
             }
 
             // Delete desktop shortcut
@@ -129,9 +134,12 @@ namespace InstallerActions
         {
             base.Commit(savedState); // Realizar la confirmación.
             
+            // The install folder is the one this assembly was installed to, wherever the user put it.
+            string installFolder = Path.GetDirectoryName(GetType().Assembly.Location);
+
             // The starter database is copied out of the install folder so the app writes to a copy
-            // under C:\ZalriVik, which uninstall removes with the rest of that tree.
-            string sourceFile = "C:\\Program Files\\ZalriVik\\Punto de Venta\\PuntoDeVenta.accdb";
+            // under C:\ZalriVik, which uninstall keeps.
+            string sourceFile = Path.Combine(installFolder, "PuntoDeVenta.accdb");
             string destinationFile = "C:\\ZalriVik\\Punto de Venta\\BD\\PuntoDeVenta.accdb";
 
             // Copy the database only if it doesn't exist yet.
@@ -158,12 +166,12 @@ namespace InstallerActions
                 IWshRuntimeLibrary.IWshShortcut shortcut = wsh.CreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\Punto de Venta.lnk") as IWshRuntimeLibrary.IWshShortcut;
 
                 shortcut.Arguments = "";
-                shortcut.TargetPath = "C:\\Program Files\\ZalriVik\\Punto de Venta\\Punto de Venta.exe";
+                shortcut.TargetPath = Path.Combine(installFolder, "Punto de Venta.exe");
                 // A value of 1 opens the program in a normal window.
                 shortcut.WindowStyle = 1;
                 shortcut.Description = "Punto de Venta - Acceso directo";
-                shortcut.WorkingDirectory = "C:\\Program Files\\ZalriVik\\Punto de Venta";
-                shortcut.IconLocation = "C:\\Program Files\\ZalriVik\\Punto de Venta\\Icons\\SystemIcon.ico";
+                shortcut.WorkingDirectory = installFolder;
+                shortcut.IconLocation = Path.Combine(installFolder, "Icons\\SystemIcon.ico");
                 shortcut.Save();
             }
 
@@ -175,7 +183,7 @@ namespace InstallerActions
 
             // Runs after the message box is dismissed and does not wait for the engine installer
             // to finish, so Commit returns while it may still be running.
-            Process.Start("C:\\Program Files\\ZalriVik\\Punto de Venta\\Components\\AccessDatabaseEngine2010x64.exe");
+            Process.Start(Path.Combine(installFolder, "Components\\AccessDatabaseEngine2010x64.exe"));
         }
 
     }

@@ -14,10 +14,10 @@ namespace InstallerActions.Tests
     /// </summary>
     public class InstallerActionsTests : IDisposable
     {
-        const string StarterDatabase = "C:\\Program Files\\ZalriVik\\Punto de Venta\\PuntoDeVenta.accdb";
+        static readonly string InstallFolder = Path.GetDirectoryName(typeof(InstallerActions).Assembly.Location);
+        static readonly string StarterDatabase = Path.Combine(InstallFolder, "PuntoDeVenta.accdb");
         const string DatabaseCopy = "C:\\ZalriVik\\Punto de Venta\\BD\\PuntoDeVenta.accdb";
         const string Shortcut = "Desktop\\Punto de Venta.lnk";
-        const string Engine = "/Program Files/ZalriVik/Punto de Venta/Components/AccessDatabaseEngine2010x64.exe";
 
         readonly string previousFolder = Environment.CurrentDirectory;
         readonly string scratch = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -36,6 +36,7 @@ namespace InstallerActions.Tests
         {
             Environment.CurrentDirectory = previousFolder;
             Directory.Delete(scratch, true);
+            System.IO.File.Delete(StarterDatabase);
         }
 
         void Run(string method)
@@ -46,8 +47,9 @@ namespace InstallerActions.Tests
 
         void LayStandIns()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(Engine));
-            System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AccessDatabaseEngine2010x64.exe"), Engine, true);
+            Directory.CreateDirectory(Path.Combine(InstallFolder, "Components"));
+            System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AccessDatabaseEngine2010x64.exe"),
+                Path.Combine(InstallFolder, "Components", "AccessDatabaseEngine2010x64.exe"), true);
             System.IO.File.WriteAllBytes(StarterDatabase, new byte[] { 1, 2, 3 });
             System.IO.File.SetAttributes(StarterDatabase, FileAttributes.ReadOnly);
         }
@@ -92,23 +94,26 @@ namespace InstallerActions.Tests
 
             Assert.Equal(new byte[] { 1, 2, 3 }, System.IO.File.ReadAllBytes(DatabaseCopy));
             Assert.False(System.IO.File.GetAttributes(DatabaseCopy).HasFlag(FileAttributes.ReadOnly));
-            Assert.Contains("TargetPath=C:\\Program Files\\ZalriVik\\Punto de Venta\\Punto de Venta.exe",
+            Assert.Contains("TargetPath=" + Path.Combine(InstallFolder, "Punto de Venta.exe"),
                 System.IO.File.ReadAllLines(Shortcut));
             Assert.Equal("Instalación de Punto de Venta", caption);
         }
 
         [Fact]
-        public void UninstallRemovesFoldersAndShortcut()
+        public void UninstallRemovesFoldersAndShortcutAndKeepsData()
         {
+            Run("OnAfterInstall");
             Directory.CreateDirectory("ZalriVik");
-            Directory.CreateDirectory("C:\\ZalriVik");
-            System.IO.File.WriteAllText("C:\\ZalriVik/data", "");
+            System.IO.File.WriteAllText(DatabaseCopy, "");
             System.IO.File.WriteAllText(Shortcut, "");
 
             Run("OnAfterUninstall");
 
             Assert.False(Directory.Exists("ZalriVik"));
-            Assert.False(Directory.Exists("C:\\ZalriVik"));
+            Assert.False(Directory.Exists("C:\\ZalriVik\\Punto de Venta\\Temporal"));
+            Assert.False(Directory.Exists("C:\\ZalriVik\\Punto de Venta\\Logs"));
+            Assert.True(System.IO.File.Exists(DatabaseCopy));
+            Assert.True(Directory.Exists("C:\\ZalriVik\\Punto de Venta\\Backups"));
             Assert.False(System.IO.File.Exists(Shortcut));
         }
 
