@@ -29,7 +29,7 @@ namespace InstallerActions
     public class InstallerActions : Installer
     {
         // Companies Folder
-        string CompaniesFolder= Path.Combine("C:\\ZalriVik");
+        string CompaniesFolder= "C:\\ZalriVik";
         // Local Folders
         string LocalCompanyFolder= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZalriVik");
         // App Folders
