@@ -155,7 +155,7 @@ namespace InstallerActions
 
             // Modificar los permisos del Archivo (ReadOnly).
             // Read-Only.
-            System.IO.File.SetAttributes("C:\\ZalriVik\\Punto de Venta\\BD\\PuntoDeVenta.accdb", FileAttributes.Normal);
+            System.IO.File.SetAttributes(destinationFile, FileAttributes.Normal);
 
             // Crear el Acceso directo de la Aplicación.
             if (!System.IO.File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\Punto de Venta.lnk"))
